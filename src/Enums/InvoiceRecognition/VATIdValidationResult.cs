@@ -1,0 +1,12 @@
+namespace obletec.DocumentRecognition.Enums.InvoiceRecognition
+{
+    /// <summary>
+    /// NotVerified is the starting value until a check has run.
+    /// </summary>
+    public enum VATIdValidationResult
+    {
+        NotVerified,
+        Invalid,
+        Valid
+    }
+}

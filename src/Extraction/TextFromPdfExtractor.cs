@@ -1,0 +1,68 @@
+using obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI;
+using obletec.DocumentRecognition.Tesseract;
+using obletec.Pdf.Common;
+using obletec.Pdf.DataObjects.PdfToImage;
+using ImageMagick;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using static obletec.DocumentRecognition.Helper.AsyncHelper;
+
+namespace obletec.DocumentRecognition.Extraction
+{
+    internal class TextFromPdfExtractor
+    {
+        internal static async Task<StringBuilder> GetText(byte[] fileBytes, List<int> pageNumbersToExtract, string language = "deu")
+        {
+            StringBuilder sb = new StringBuilder();
+            Stopwatch timekeeper = new Stopwatch();
+            timekeeper.Start();
+
+            // This one-second token is never passed to any task, so it cancels nothing.
+            CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+            var token = cts.Token;
+            // Despite the iText7 name, this task uses Syncfusion.
+            Task<StringBuilder> taskIText7 = Task.Run(() => PDFTextExtraction.Extraction.GetTextviaSyncfusionAsync(fileBytes, pageNumbersToExtract));
+            Task<StringBuilder> taskPDFium = Task.Run(() => PDFTextExtraction.Extraction.GetTextviaPDFiumAsync(fileBytes, pageNumbersToExtract));
+            Task<StringBuilder> taskOCR = Task.Run(() => Service.GetTextAsync(fileBytes, pageNumbersToExtract, false));
+            Task<StringBuilder> taskOCRv1 = Task.Run(() => Service.GetTextAsync(fileBytes, pageNumbersToExtract, true));
+            // The "2" argument is passed to Service.GetTextAsync alongside the v1 and v2 flags.
+            Task<StringBuilder> taskOCR2v2 = Task.Run(() => Service.GetTextAsync(fileBytes, pageNumbersToExtract, false, "2"));
+            Task<StringBuilder> taskOCR2v1 = Task.Run(() => Service.GetTextAsync(fileBytes, pageNumbersToExtract, true, "2"));
+
+            List<Task<StringBuilder>> list = new List<Task<StringBuilder>>()
+                {
+                    taskIText7,
+                    taskPDFium,
+                    taskOCR,
+                    taskOCRv1,
+                    taskOCR2v2,
+                    taskOCR2v1,
+                };
+
+            // The six direct extractions all finish before any page is rendered.
+            foreach (var res in await Task.WhenAll(list.Select(AwaitAndProcessAsync)).ConfigureAwait(false))
+                sb.Append(res);
+
+            // The same pages are rendered to images, and each image goes through the three image
+            // engines, so text from a page can appear many times in sb.
+            ConvertResult result = await new PdfToImageService(new JobOptions() { FileBytes = fileBytes, PagesToConvert = pageNumbersToExtract }).StartConvertionAsync();
+
+            list = new List<Task<StringBuilder>>();
+            foreach (var file in result.Files)
+            {
+                // These MagickImage instances are not disposed here.
+                list.AddRange(TextFromImageExtractor.GetTasks(new MagickImage(file.Data), language: "deu"));
+            }
+
+            foreach (var res in await Task.WhenAll(list.Select(AwaitAndProcessAsync)).ConfigureAwait(false))
+                sb.Append(res);
+
+            return sb;
+        }       
+    }
+}

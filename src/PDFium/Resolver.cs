@@ -1,0 +1,42 @@
+using PdfiumViewer;
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace obletec.DocumentRecognition.PDFium
+{
+    internal static class Resolver
+    {
+        /// <summary>
+        /// A non-empty WEBSITE_INSTANCE_ID is taken to mean Azure App Service. There, pdfium.dll is
+        /// loaded from runtimes/win-x64 or win-x86/native beside this assembly.
+        /// </summary>
+        internal static void PdfiumResolver_Resolve(object sender, PdfiumResolveEventArgs e)
+        {
+            if (!String.IsNullOrEmpty(Environment.GetEnvironmentVariable("WEBSITE_INSTANCE_ID")))
+            {
+                //Azure App Service
+                if (Environment.Is64BitOperatingSystem)
+                {
+                    e.PdfiumFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"runtimes", "win-x64", "native", "pdfium.dll");
+                }
+                else
+                {
+                    e.PdfiumFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"runtimes", "win-x86", "native", "pdfium.dll");
+                }
+            }
+            else
+            {
+                // Outside Azure, fixed paths are used, again chosen by operating system bitness.
+                if (Environment.Is64BitOperatingSystem)
+                {
+                    e.PdfiumFileName = @"C:\work\Developer\365obletec.DocumentRecognition.NETCore\obletec.DocumentRecognition.NETCore\Pdfium-Native\x64\pdfium.dll";
+                }
+                else
+                {
+                    e.PdfiumFileName = @"C:\work\Developer\365obletec.DocumentRecognition.NETCore\obletec.DocumentRecognition.NETCore\Pdfium-Native\x86\pdfium.dll";
+                }
+            }
+        }
+    }
+}
