@@ -7,7 +7,7 @@ using obletec.DocumentRecognition.Helper;
 using obletec.DocumentRecognition.InvoiceRecognition;
 using obletec.DocumentRecognition.OCR;
 using obletec.Pdf.Common;
-using obletec.Pdf.DataObjects.PdfToImage;
+using JobOptions = obletec.DocumentRecognition.DataObjects.PDFtoImage.JobOptions;
 using obletec.SyncFusion.License;
 using ImageMagick;
 using log4net;

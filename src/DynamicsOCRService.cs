@@ -1,5 +1,4 @@
 using obletec.DocumentRecognition.DataObjects.InvoiceRecognition;
-using obletec.DocumentRecognition.DataObjects.OCR;
 using obletec.DocumentRecognition.DataObjects.OCR.Dynamics;
 using log4net;
 using System;
@@ -66,7 +65,7 @@ namespace obletec.DocumentRecognition
                 log.Debug("Starting to get BaseRecognitionResult from Image (OCR)");
                 var ocr = new OCR.OCR();
                 
-                var text = await ocr.GetTextListFromImagesAsync(new JobOptions
+                var text = await ocr.GetTextListFromImagesAsync(new DataObjects.OCR.JobOptions
                 { File = DynamicsOCRJobOptions.FileBytes }).ConfigureAwait(false);
 
                 // Appends whatever the OCR call returned, so that value's string form is what gets

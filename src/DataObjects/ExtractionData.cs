@@ -1,4 +1,4 @@
-using obletec.DocumentRecognition.Model.TableExtraction;
+using obletec.DocumentRecognition.DataObjects.InvoiceRecognition.TableExtraction;
 using ImageMagick;
 using System.Collections.Generic;
 using System.Text;

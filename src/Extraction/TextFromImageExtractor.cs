@@ -8,6 +8,7 @@ using static obletec.DocumentRecognition.Helper.AsyncHelper;
 using obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI;
 
 namespace obletec.DocumentRecognition.Extraction;
+using Service = obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI.Service;
 
 internal static class TextFromImageExtractor
 {

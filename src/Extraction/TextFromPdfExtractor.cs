@@ -1,7 +1,7 @@
 using obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI;
 using obletec.DocumentRecognition.Tesseract;
 using obletec.Pdf.Common;
-using obletec.Pdf.DataObjects.PdfToImage;
+using obletec.DocumentRecognition.DataObjects.PDFtoImage;
 using ImageMagick;
 using System;
 using System.Collections.Generic;
@@ -14,6 +14,8 @@ using static obletec.DocumentRecognition.Helper.AsyncHelper;
 
 namespace obletec.DocumentRecognition.Extraction
 {
+    using Service = PDFTextExtraction.OcrSpaceAPI.Service;
+
     internal class TextFromPdfExtractor
     {
         internal static async Task<StringBuilder> GetText(byte[] fileBytes, List<int> pageNumbersToExtract, string language = "deu")

@@ -9,7 +9,7 @@ internal static class ImageHelper
     {
         // The two corners become a width and height, for example (100,50) to (400,250) gives a 300
         // by 200 crop at 100,50.
-        return CropImage(source, new MagickGeometry(ocrSettings.LocationUpperLeft.X, ocrSettings.LocationUpperLeft.Y, ocrSettings.LocationBottomRight.X - ocrSettings.LocationUpperLeft.X, ocrSettings.LocationBottomRight.Y - ocrSettings.LocationUpperLeft.Y));
+        return CropImage(source, new MagickGeometry(ocrSettings.LocationUpperLeft.X, ocrSettings.LocationUpperLeft.Y, (uint)(ocrSettings.LocationBottomRight.X - ocrSettings.LocationUpperLeft.X), (uint)(ocrSettings.LocationBottomRight.Y - ocrSettings.LocationUpperLeft.Y)));
     }
 
     internal static IMagickImage CropImage(MagickImage source, MagickGeometry section)

@@ -8,7 +8,7 @@ using log4net;
 using obletec.DocumentRecognition.Extraction;
 using obletec.DocumentRecognition.Helper;
 
-using obletec.DocumentRecognition.Model.Enums.InvoiceRecognition;
+using obletec.DocumentRecognition.Enums.InvoiceRecognition;
 using obletec.DocumentRecognition.DataObjects;
 using obletec.DocumentRecognition.DataObjects.InvoiceRecognition;
 
@@ -76,7 +76,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
 
             // The position table comes straight from the extraction step, with no parsing of the
             // text.
-            if (options.RecognitionModules.HasFlag(RecognitionModules.InvoicePositionTable))
+            if (options.RecognitionModules.HasFlag(RecognitionModules.InvoiceLineItemTable))
             {
                 result.InvoicePositionTableList = extractedData.InvoicePositionTable;
             }

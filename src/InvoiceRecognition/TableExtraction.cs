@@ -12,7 +12,6 @@ using log4net;
 
 using obletec.DocumentRecognition.DataObjects.InvoiceRecognition.TableExtraction;
 using obletec.DocumentRecognition.Enums.InvoiceRecognition.TableExtraction;
-using obletec.DocumentRecognition.Model.TableExtraction;
 using obletec.DocumentRecognition.Xpdf;
 
 using PdfiumViewer;

@@ -72,7 +72,7 @@ namespace obletec.DocumentRecognition.OCR
                 // toward zero. A 300x40 image becomes 600x80; a 10x30 image becomes 26x80.
                 var scaleWeight = decimal.ToInt32(Math.Truncate((decimal)magickImage.Width * scaleHight / (decimal)magickImage.Height));
 
-                var geometry = new MagickGeometry(scaleWeight, scaleHight);
+                var geometry = new MagickGeometry((uint)scaleWeight, (uint)scaleHight);
                 magickImage.Resize(geometry);
 
                 magickImage.Sharpen(10, 30);

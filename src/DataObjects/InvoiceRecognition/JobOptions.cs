@@ -1,5 +1,5 @@
 using obletec.DocumentRecognition.Helper;
-using obletec.DocumentRecognition.Model.Enums.InvoiceRecognition;
+using obletec.DocumentRecognition.Enums.InvoiceRecognition;
 using System.Collections.Generic;
 
 namespace obletec.DocumentRecognition.DataObjects.InvoiceRecognition;

@@ -1,5 +1,5 @@
 using obletec.DocumentRecognition.Enums.InvoiceRecognition;
-using obletec.DocumentRecognition.Model.TableExtraction;
+using obletec.DocumentRecognition.DataObjects.InvoiceRecognition.TableExtraction;
 using System.Collections.Generic;
 
 namespace obletec.DocumentRecognition.DataObjects.InvoiceRecognition;

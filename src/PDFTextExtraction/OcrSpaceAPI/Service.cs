@@ -1,4 +1,4 @@
-using obletec.DocumentRecognition.DataObjects;
+using OcrSpaceAPIResponse = obletec.DocumentRecognition.DataObjects.OcrSpaceAPIResponse;
 using ByteSizeLib;
 using ImageMagick;
 using log4net;
@@ -47,7 +47,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                 log.Debug($"Open connection to OCR.Space...");
 
                 log.Debug($"OCR.Space Timeout {Consts.InvoiceRecognition.WebRequestSettings.Timeout.TotalMilliseconds}");
-                var client = new RestClient("https://api.ocr.space");
+                var client = new RestClient(Environment.GetEnvironmentVariable("OCRSPACE_API_URL") ?? "https://api.ocr.space");
                 client.UseNewtonsoftJson();
 
                 var request = new RestRequest
@@ -84,7 +84,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                 if (image.Height >= maxValuesOCRSpace.height || image.Width >= maxValuesOCRSpace.width)
                 {
                     float howMuchMustBeResized = Math.Max((float)maxValuesOCRSpace.height / image.Height, (float)maxValuesOCRSpace.width / image.Width);
-                    image.Resize((int)(howMuchMustBeResized * image.Width), (int)(howMuchMustBeResized * image.Height));
+                    image.Resize((uint)(howMuchMustBeResized * image.Width), (uint)(howMuchMustBeResized * image.Height));
                 }
 
                 var andererNummer = image.Quality;
@@ -109,7 +109,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
 
                 // Only the name is used for the upload; the bytes are sent from memory.
                 string filename = Path.GetFileNameWithoutExtension(Path.GetTempFileName()) + ".jpg";
-                request.AddFile(name: "file", bytes: reducedImageByteArray, fileName: filename, contentType: "image/jpeg");
+                request.AddFile(name: "file", bytes: reducedImageByteArray, filename: filename, contentType: "image/jpeg");
 
                 request.AddParameter("filetype", "jpg", true);
 
@@ -203,7 +203,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                                 log.Debug($"Open connection to OCR.Space...");
 
                                 log.Debug($"OCR.Space Timeout {Consts.InvoiceRecognition.WebRequestSettings.Timeout.TotalMilliseconds}");
-                                var client = new RestClient("https://api.ocr.space");
+                                var client = new RestClient(Environment.GetEnvironmentVariable("OCRSPACE_API_URL") ?? "https://api.ocr.space");
                                 client.UseNewtonsoftJson();
 
                                 var request = new RestRequest
@@ -221,7 +221,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                                 request.AddParameter("OCREngine", engineToUse);
 
                                 string filename = Path.GetFileNameWithoutExtension(Path.GetTempFileName()) + ".pdf";
-                                request.AddFile(name: "file", bytes: ms.ToArray(), fileName: filename, contentType: "application/pdf");
+                                request.AddFile(name: "file", bytes: ms.ToArray(), filename: filename, contentType: "application/pdf");
 
                                 request.AddParameter("filetype", "pdf", true);
 

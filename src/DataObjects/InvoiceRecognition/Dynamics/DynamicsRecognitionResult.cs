@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using obletec.DocumentRecognition.Enums.InvoiceRecognition;
-using obletec.DocumentRecognition.Model.TableExtraction;
+using obletec.DocumentRecognition.DataObjects.InvoiceRecognition.TableExtraction;
 
 namespace obletec.DocumentRecognition.DataObjects.InvoiceRecognition.Dynamics
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using obletec.DocumentRecognition.Model.TableExtraction;
 
 namespace obletec.DocumentRecognition.DataObjects.InvoiceRecognition.TableExtraction
 {

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+using log4net;
+
+using obletec.DocumentRecognition.DataObjects.InvoiceRecognition;
+
+namespace obletec.DocumentRecognition.InvoiceRecognition
+{
+    public static class InvoiceNumber
+    {
+        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
+        /// <summary>
+        /// Letters and digits, joined by "-", "/" or ".", holding at least one digit and ending in a
+        /// letter or digit, so "RE-2024-0815" matches and a plain word does not.
+        /// </summary>
+        private static readonly string _InvoiceNumberPattern = @"(?<INVOICENUMBER>(?=[0-9A-Za-z\-/\.]*[0-9])[0-9A-Za-z]([0-9A-Za-z\-/\.]*[0-9A-Za-z])?)";
+
+        private static readonly List<string> _InvoiceNumberLabelPattern = new List<string>()
+        {
+            @"(?i)Rechnungsnummer(?-i)\s*:?\s*",
+            @"(?i)Rechnungs-?Nr\.?(?-i)\s*:?\s*",
+            @"(?i)Rechnung\s+Nr\.?(?-i)\s*:?\s*",
+            @"(?i)Beleg-?Nr\.?(?-i)\s*:?\s*",
+            @"(?i)Belegnummer(?-i)\s*:?\s*",
+            @"(?i)Invoice\s*(No\.?|Number|Nr\.?|#)(?-i)\s*:?\s*"
+        };
+
+        public static List<TextRecognitionResult> GetData(StringBuilder sb) => GetData(sb, true);
+
+        public static List<TextRecognitionResult> GetData(StringBuilder sb, bool withLabel)
+        {
+            HashSet<TextRecognitionResult> lines = new HashSet<TextRecognitionResult>();
+
+            try
+            {
+                log.Debug("Trying to get Invoice Numbers");
+
+                foreach ((var m, string filterExp) in LabelPatternMatcher.GetMatches(sb, withLabel, _InvoiceNumberLabelPattern, _InvoiceNumberPattern))
+                {
+                    TextRecognitionResult tmpNumber = new TextRecognitionResult(m.Groups["INVOICENUMBER"].Value, filterExp, false);
+
+                    log.Info($"Match found: {tmpNumber}");
+                    lines.Add(tmpNumber);
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+
+                throw;
+            }
+
+            return lines.OrderBy(i => i.IsCrappy).ToList();
+        }
+    }
+}
