@@ -42,11 +42,14 @@ public class TesseractService
 
     private string GetText(byte[] image)
     {
-        // The image goes in on standard input and the text comes back on standard output.
+        // The image goes in on standard input and the text comes back on standard output. The
+        // engines run side by side, so each runs on one thread: tesseract's own threads would
+        // only wait for one another.
         using (Process process = Process.Start(new ProcessStartInfo
         {
             FileName = "tesseract",
             ArgumentList = { "stdin", "stdout", "-l", _Language },
+            Environment = { ["OMP_THREAD_LIMIT"] = "1" },
             RedirectStandardInput = true,
             RedirectStandardError = true,
             RedirectStandardOutput = true,

@@ -52,7 +52,8 @@ app.Run();
 // Runs a tool and gives back its standard output; a non-zero exit becomes an exception with its standard error.
 static string Run(string tool, params string[] arguments)
 {
-    var startInfo = new ProcessStartInfo(tool) { RedirectStandardOutput = true, RedirectStandardError = true };
+    // Requests come side by side, so each tool runs on one thread (tesseract's threads would only wait for one another).
+    var startInfo = new ProcessStartInfo(tool) { RedirectStandardOutput = true, RedirectStandardError = true, Environment = { ["OMP_THREAD_LIMIT"] = "1" } };
     foreach (string argument in arguments)
         startInfo.ArgumentList.Add(argument);
 
