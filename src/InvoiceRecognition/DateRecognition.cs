@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-
-using log4net;
 
 using obletec.DocumentRecognition.DataObjects.InvoiceRecognition;
 
@@ -15,8 +12,6 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
     /// </summary>
     internal static class DateRecognition
     {
-        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-
         /// <summary>
         /// Each date pattern with the format and culture that read what it matches: "05.03.2024",
         /// "March 5, 2024" and "05/03/2024".
@@ -28,32 +23,15 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
             new RegexDateInfo(@"(?<DATE>[0-9]{2}/[0-9]{2}/[0-9]{4})", new DatePatternInfo { DateFormat = "dd/MM/yyyy", CultureInfo = new CultureInfo("en-GB") })
         };
 
+        /// <summary>
+        /// Dates that could not be read, or lie in a later year, come last.
+        /// </summary>
         internal static List<DateRecognitionResult> GetData(StringBuilder sb, bool withLabel, List<string> labelPatterns)
         {
-            HashSet<DateRecognitionResult> dates = new HashSet<DateRecognitionResult>();
-
-            try
-            {
-                foreach (RegexDateInfo dateInfo in _DatePatterns)
-                {
-                    foreach ((var m, string filterExp) in LabelPatternMatcher.GetMatches(sb, withLabel, labelPatterns, dateInfo.Pattern))
-                    {
-                        DateRecognitionResult tmpDate = new DateRecognitionResult(m.Groups["DATE"].Value, dateInfo.DatePatternInfo, filterExp);
-
-                        log.Info($"Match found: {tmpDate}");
-                        dates.Add(tmpDate);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error(ex);
-
-                throw;
-            }
-
-            // Dates that could not be read, or lie in a later year, come last.
-            return dates.OrderBy(i => i.IsCrappy).ToList();
+            return _DatePatterns
+                .SelectMany(dateInfo => LabelPatternMatcher.GetData(sb, withLabel, labelPatterns, dateInfo.Pattern,
+                    (m, filterExp) => new DateRecognitionResult(m.Groups["DATE"].Value, dateInfo.DatePatternInfo, filterExp)))
+                .Distinct().OrderBy(i => i.IsCrappy).ToList();
         }
     }
 }

@@ -1,9 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
-
-using log4net;
 
 using obletec.DocumentRecognition.DataObjects.InvoiceRecognition;
 
@@ -11,8 +7,6 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
 {
     public static class InvoiceNumber
     {
-        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-
         /// <summary>
         /// Letters and digits, joined by "-", "/" or ".", holding at least one digit and ending in a
         /// letter or digit, so "RE-2024-0815" matches and a plain word does not.
@@ -33,28 +27,8 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
 
         public static List<TextRecognitionResult> GetData(StringBuilder sb, bool withLabel)
         {
-            HashSet<TextRecognitionResult> lines = new HashSet<TextRecognitionResult>();
-
-            try
-            {
-                log.Debug("Trying to get Invoice Numbers");
-
-                foreach ((var m, string filterExp) in LabelPatternMatcher.GetMatches(sb, withLabel, _InvoiceNumberLabelPattern, _InvoiceNumberPattern))
-                {
-                    TextRecognitionResult tmpNumber = new TextRecognitionResult(m.Groups["INVOICENUMBER"].Value, filterExp, false);
-
-                    log.Info($"Match found: {tmpNumber}");
-                    lines.Add(tmpNumber);
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error(ex);
-
-                throw;
-            }
-
-            return lines.OrderBy(i => i.IsCrappy).ToList();
+            return LabelPatternMatcher.GetData(sb, withLabel, _InvoiceNumberLabelPattern, _InvoiceNumberPattern,
+                (m, filterExp) => new TextRecognitionResult(m.Groups["INVOICENUMBER"].Value, filterExp, false));
         }
     }
 }

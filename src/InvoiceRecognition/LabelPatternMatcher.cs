@@ -4,6 +4,10 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
+using log4net;
+
+using obletec.DocumentRecognition.DataObjects.InvoiceRecognition;
+
 namespace obletec.DocumentRecognition.InvoiceRecognition
 {
     /// <summary>
@@ -13,20 +17,42 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
     /// </summary>
     internal static class LabelPatternMatcher
     {
-        internal static IEnumerable<(Match Match, string Pattern)> GetMatches(StringBuilder sb, bool withLabel, List<string> labelPatterns, string valuePattern)
-        {
-            List<string> filterExpressions = withLabel ? labelPatterns.Select(label => $"{label}{valuePattern}").ToList() : new List<string> { valuePattern };
+        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-            foreach (string line in sb.ToString().Split(new string[] { Environment.NewLine, "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries))
+        /// <summary>
+        /// Each match becomes a result together with the expression that matched it; a result found
+        /// through several expressions is kept once, and results not marked IsCrappy come first.
+        /// </summary>
+        internal static List<T> GetData<T>(StringBuilder sb, bool withLabel, List<string> labelPatterns, string valuePattern, Func<Match, string, T> toResult) where T : BaseRecognitionResult
+        {
+            HashSet<T> results = new HashSet<T>();
+
+            try
             {
-                foreach (string filterExp in filterExpressions)
+                List<string> filterExpressions = withLabel ? labelPatterns.Select(label => $"{label}{valuePattern}").ToList() : new List<string> { valuePattern };
+
+                foreach (string line in sb.ToString().Split(new string[] { Environment.NewLine, "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    foreach (Match m in Regex.Matches(line, filterExp))
+                    foreach (string filterExp in filterExpressions)
                     {
-                        yield return (m, filterExp);
+                        foreach (Match m in Regex.Matches(line, filterExp))
+                        {
+                            T result = toResult(m, filterExp);
+
+                            log.Info($"Match found: {result}");
+                            results.Add(result);
+                        }
                     }
                 }
             }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+
+                throw;
+            }
+
+            return results.OrderBy(i => i.IsCrappy).ToList();
         }
     }
 }
