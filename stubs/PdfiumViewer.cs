@@ -36,6 +36,7 @@ namespace PdfiumViewer
 
             using var ms = new MemoryStream();
             stream.CopyTo(ms);
+            // The page size only matters for rendering, which the project does not ask of this reader.
             return new PdfDocument(DocLib.Instance.GetDocReader(ms.ToArray(), new PageDimensions(1, 1)));
         }
 
