@@ -36,14 +36,16 @@ internal static class TextFromImageExtractor
 
     internal static Task<StringBuilder>[] GetTasks(MagickImage image, string language = "deu")
     {
-        // Each engine gets its own clone, so concurrent reads never share one MagickImage. The
-        // bool picks the OCR.space variant.
+        // Each engine gets its own clone, so concurrent reads never share one MagickImage; OCR.space
+        // disposes its clones, the PNG copy's clone is disposed here. The bool picks the OCR.space
+        // variant.
+        using var pngClone = image.Clone();
         var taskOCRSpaceV1 = Task.Run(() => Service.GetTextFromImageAsync(image.Clone(), true));
         var taskOCRSpaceV2 = Task.Run(() => Service.GetTextFromImageAsync(image.Clone(), false));
         // Tesseract is started directly rather than through Task.Run, and it reads a PNG copy.
         var taskTesseract = new TesseractService(language).GetTextAsync(new Stream[]
         {
-            new MemoryStream(image.Clone().ToByteArray(MagickFormat.Png))
+            new MemoryStream(pngClone.ToByteArray(MagickFormat.Png))
         });
 
         return new[] { taskOCRSpaceV1, taskOCRSpaceV2, taskTesseract };

@@ -25,7 +25,7 @@ namespace obletec.DocumentRecognition.Extraction
             timekeeper.Start();
 
             // This one-second token is never passed to any task, so it cancels nothing.
-            CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+            using CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(1));
             var token = cts.Token;
             // Despite the iText7 name, this task uses Syncfusion.
             Task<StringBuilder> taskIText7 = Task.Run(() => PDFTextExtraction.Extraction.GetTextviaSyncfusionAsync(fileBytes, pageNumbersToExtract));
@@ -55,14 +55,17 @@ namespace obletec.DocumentRecognition.Extraction
             ConvertResult result = await new PdfToImageService(new JobOptions() { FileBytes = fileBytes, PagesToConvert = pageNumbersToExtract }).StartConvertionAsync();
 
             list = new List<Task<StringBuilder>>();
-            foreach (var file in result.Files)
+            // The page images are disposed once all their engines are done.
+            List<MagickImage> images = result.Files.Select(file => new MagickImage(file.Data)).ToList();
+            foreach (var image in images)
             {
-                // These MagickImage instances are not disposed here.
-                list.AddRange(TextFromImageExtractor.GetTasks(new MagickImage(file.Data), language: "deu"));
+                list.AddRange(TextFromImageExtractor.GetTasks(image, language: language));
             }
 
             foreach (var res in await Task.WhenAll(list.Select(AwaitAndProcessAsync)).ConfigureAwait(false))
                 sb.Append(res);
+
+            images.ForEach(image => image.Dispose());
 
             return sb;
         }       

@@ -20,9 +20,9 @@ public static class DownloadHelper
         {
             // Every request carries the shared user agent from WebRequestSettings.
             request.Headers.Add("User-Agent", WebRequestSettings.UserAgent);
-            // The response is not disposed here and its status code is never checked, so an error
-            // page is written to the file like any other body.
-            using (var contentStream = await (await _Client.SendAsync(request).ConfigureAwait(false)).Content.ReadAsStreamAsync().ConfigureAwait(false))
+            // An error status throws before the file is written.
+            using (var response = await _Client.SendAsync(request).ConfigureAwait(false))
+            using (var contentStream = await response.EnsureSuccessStatusCode().Content.ReadAsStreamAsync().ConfigureAwait(false))
             {
                 using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, 4096, true))
                 {
@@ -39,8 +39,9 @@ public static class DownloadHelper
             request.Headers.Add("User-Agent", WebRequestSettings.UserAgent);
             using (var response = await _Client.SendAsync(request).ConfigureAwait(false))
             {
-                // Only the first Content-Type value is used, or null when the header is missing.
-                string contentType = response.Content.Headers.TryGetValues("Content-Type", out var values) ? values.FirstOrDefault() : null;
+                response.EnsureSuccessStatusCode();
+                // The media type alone, in lower case, or null when the header is missing.
+                string contentType = response.Content.Headers.ContentType?.MediaType?.ToLowerInvariant();
                 using (var contentStream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                 {
                     using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, 4096, true))
@@ -49,12 +50,11 @@ public static class DownloadHelper
                     }
                 }
 
-                // The match is exact, so "text/html" without this charset, or a different letter
-                // case, reaches the default branch and throws after the file has already been
-                // written.
+                // Any other media type reaches the default branch and throws after the file has
+                // already been written.
                 switch (contentType)
                 {
-                    case "text/html; charset=UTF-8":
+                    case "text/html":
                         // File.Move throws when a file with the new name already exists.
                         File.Move(fileName, Path.ChangeExtension(fileName, ".html"));
                         fileName = Path.ChangeExtension(fileName, ".html");

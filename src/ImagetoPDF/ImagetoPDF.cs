@@ -129,7 +129,7 @@ namespace obletec.DocumentRecognition.ImagetoPDF
                             
                             using (var stream = new MemoryStream(image.Data))
                             using (var skImage = SKImage.FromEncodedData(stream))
-                            using (var pdfImage = new PdfBitmap(stream))
+                            using (var pdfImage = new PdfBitmap(new MemoryStream(image.Data)))
                             {
                                 var clientSize = page.Graphics.ClientSize;
 

@@ -33,6 +33,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
             return await Task.Run(() =>
             {
                 TableExtractionResult ret = new TableExtractionResult() { DataTableList = new List<InvoicePositionTable>()};
+                string tmp = null;
 
                 try
                 {
@@ -44,8 +45,8 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                     XpdfService xPdf = new XpdfService();
 
                     // Xpdf works from a file path, so the bytes are written to a uniquely named
-                    // temp file. It is deleted only on the success path.
-                    string tmp = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.pdf");
+                    // temp file. It is deleted on every path.
+                    tmp = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.pdf");
 
                     File.WriteAllBytes(tmp, fileBytes);
 
@@ -377,15 +378,17 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                         ret.DataTableList.Add(new InvoicePositionTable(tableDef.Identifier, tableDef.ExperimentalResult, dt));
                     }
                     ret.KeyValuePairs = sbResults;
-
-                    if (File.Exists(tmp))
-                    {
-                        File.Delete(tmp);
-                    }
                 }
                 catch (Exception ex)
                 {
                     log.Error(ex);
+                }
+                finally
+                {
+                    if (File.Exists(tmp))
+                    {
+                        File.Delete(tmp);
+                    }
                 }
 
                 return ret;

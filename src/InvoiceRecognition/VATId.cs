@@ -247,17 +247,18 @@ EU(\s)?[0-9]{9})";
             {
             foreach (VATIdRecognitionResult vatResult in resultSet)
                 {
-                // Whitespace parts are removed so the check applies to the captured value as a
-                // whole; Replace returns the same string after the first pass, so repeating it per
-                // result changes nothing.
+                // Whitespace parts are removed from the pattern and from the value, so the check
+                // applies to the captured value as a whole; Replace returns the same string after
+                // the first pass, so repeating it per result changes nothing.
                 vatIdPattern = vatIdPattern.Replace(@"(\s)?", "");
                 vatIdPattern = vatIdPattern.Replace(@"\s", "");
+                string vatId = Regex.Replace(vatResult.Value, @"\s", "");
 
                 // IsMatch is unanchored, so any matching substring passes; only then is the online
                 // service called, and a failure there is rethrown by the caller's catch.
-                if (Regex.IsMatch(vatResult.Value, vatIdPattern))
+                if (Regex.IsMatch(vatId, vatIdPattern))
                     {
-                    if ((await VatValidator.CheckVat(vatResult.Value)).Valid)
+                    if ((await VatValidator.CheckVat(vatId)).Valid)
                         {
                         vatResult.Verified = VATIdValidationResult.Valid;
                         }

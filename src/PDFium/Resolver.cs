@@ -9,14 +9,15 @@ namespace obletec.DocumentRecognition.PDFium
     {
         /// <summary>
         /// A non-empty WEBSITE_INSTANCE_ID is taken to mean Azure App Service. There, pdfium.dll is
-        /// loaded from runtimes/win-x64 or win-x86/native beside this assembly.
+        /// loaded from runtimes/win-x64 or win-x86/native beside this assembly, elsewhere from
+        /// Pdfium-Native/x64 or x86 beside it; the bitness of the process chooses.
         /// </summary>
         internal static void PdfiumResolver_Resolve(object sender, PdfiumResolveEventArgs e)
         {
             if (!String.IsNullOrEmpty(Environment.GetEnvironmentVariable("WEBSITE_INSTANCE_ID")))
             {
                 //Azure App Service
-                if (Environment.Is64BitOperatingSystem)
+                if (Environment.Is64BitProcess)
                 {
                     e.PdfiumFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"runtimes", "win-x64", "native", "pdfium.dll");
                 }
@@ -27,14 +28,14 @@ namespace obletec.DocumentRecognition.PDFium
             }
             else
             {
-                // Outside Azure, fixed paths are used, again chosen by operating system bitness.
-                if (Environment.Is64BitOperatingSystem)
+                // Outside Azure, from the Pdfium-Native folder beside this assembly.
+                if (Environment.Is64BitProcess)
                 {
-                    e.PdfiumFileName = @"C:\work\Developer\365obletec.DocumentRecognition.NETCore\obletec.DocumentRecognition.NETCore\Pdfium-Native\x64\pdfium.dll";
+                    e.PdfiumFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Pdfium-Native", "x64", "pdfium.dll");
                 }
                 else
                 {
-                    e.PdfiumFileName = @"C:\work\Developer\365obletec.DocumentRecognition.NETCore\obletec.DocumentRecognition.NETCore\Pdfium-Native\x86\pdfium.dll";
+                    e.PdfiumFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Pdfium-Native", "x86", "pdfium.dll");
                 }
             }
         }

@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace obletec.DocumentRecognition.Xpdf
 {
@@ -60,15 +61,17 @@ namespace obletec.DocumentRecognition.Xpdf
                 UseShellExecute = false
             }))
             {
-                // Blocks until the tool exits. Standard error is read only afterwards, for the
-                // exception message.
+                // Both outputs are read while the tool runs, so it never waits on a full pipe;
+                // standard error is kept for the exception message.
+                Task<string> standardError = process.StandardError.ReadToEndAsync();
+                process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
                 // A non-zero exit code becomes an exception carrying the tool's standard error,
                 // and no file path is returned.
                 if (process.ExitCode != 0)
                 {
-                    throw new InvalidOperationException(process.StandardError.ReadToEnd());
+                    throw new InvalidOperationException(standardError.Result);
                 }
             }
 
@@ -98,11 +101,13 @@ namespace obletec.DocumentRecognition.Xpdf
                 UseShellExecute = false
             }))
             {
+                Task<string> standardError = process.StandardError.ReadToEndAsync();
+                process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
                 if (process.ExitCode != 0)
                 {
-                    throw new InvalidOperationException(process.StandardError.ReadToEnd());
+                    throw new InvalidOperationException(standardError.Result);
                 }
             }
 

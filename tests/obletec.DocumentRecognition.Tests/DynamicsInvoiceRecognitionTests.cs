@@ -80,9 +80,11 @@ public class DynamicsInvoiceRecognitionTests
     [Fact]
     public async Task VAT_ids_found_in_the_register_are_valid_and_others_invalid()
     {
-        var results = await WithRegister(new[] { "DE811569869" }, () => VATId.GetDataAsync(new System.Text.StringBuilder("USt-IdNr: DE123456789\nVAT No: DE811569869")));
+        var results = await WithRegister(new[] { "DE811569869", "DE136695976" }, () => VATId.GetDataAsync(new System.Text.StringBuilder("USt-IdNr: DE123456789\nVAT No: DE811569869\nUStIDNr: DE\u00A0136\u00A0695\u00A0976")));
 
         Assert.Equal(VATIdValidationResult.Valid, results.Single(v => v.Value == "DE811569869").Verified);
+        // Split by non-breaking spaces, as PDFs may write it, the id is checked without them.
+        Assert.Equal(VATIdValidationResult.Valid, results.Single(v => v.Value.EndsWith("976")).Verified);
         Assert.Equal(VATIdValidationResult.Invalid, results.Single(v => v.Value == _Company).Verified);
     }
 

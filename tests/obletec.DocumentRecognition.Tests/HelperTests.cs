@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
+using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using obletec.DocumentRecognition.ExtensionMethods;
@@ -14,20 +14,16 @@ namespace obletec.DocumentRecognition.Tests;
 public class HelperTests
 {
     [Fact]
-    public async Task Downloads_are_written_and_an_HTML_body_gets_its_extension()
+    public async Task Downloads_are_written_an_HTML_body_gets_its_extension_and_an_error_status_fails()
     {
-        TcpListener portFinder = new TcpListener(IPAddress.Loopback, 0);
-        portFinder.Start();
-        string url = $"http://127.0.0.1:{((IPEndPoint)portFinder.LocalEndpoint).Port}/";
-        portFinder.Stop();
-        using HttpListener server = new HttpListener { Prefixes = { url } };
-        server.Start();
+        using HttpListener server = TestFiles.Listen(out string url);
         Task serve = Task.Run(async () =>
         {
-            foreach (string contentType in new[] { "text/html; charset=UTF-8", "text/html; charset=UTF-8", "text/plain" })
+            foreach ((int status, string contentType) in new[] { (200, "text/html; charset=UTF-8"), (200, "text/html; charset=UTF-8"), (200, "text/plain"), (200, "text/html; charset=utf-8"), (404, "text/html") })
             {
                 HttpListenerContext context = await server.GetContextAsync();
                 Assert.Equal("Mozilla/4.0 (compatible; MSIE 8.0)", context.Request.UserAgent);
+                context.Response.StatusCode = status;
                 context.Response.ContentType = contentType;
                 await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("<p>Rechnung</p>"));
                 context.Response.Close();
@@ -38,12 +34,18 @@ public class HelperTests
         await DownloadHelper.DownloadFileAsync(url, file);
         string html = await DownloadHelper.DownloadFileAndChangeExtensionAsync(url, file);
         Exception unknown = await Assert.ThrowsAsync<Exception>(() => DownloadHelper.DownloadFileAndChangeExtensionAsync(url, file));
+        string lowerCase = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.pdf");
+        string lowerCaseHtml = await DownloadHelper.DownloadFileAndChangeExtensionAsync(url, lowerCase);
+        string notFound = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.pdf");
+        await Assert.ThrowsAsync<HttpRequestException>(() => DownloadHelper.DownloadFileAsync(url, notFound));
         await serve;
 
         Assert.Equal(Path.ChangeExtension(file, ".html"), html);
         Assert.Equal("<p>Rechnung</p>", File.ReadAllText(html));
         Assert.Equal("ContentType: 'text/plain' not handled!", unknown.Message);
         Assert.True(File.Exists(file));
+        Assert.Equal(Path.ChangeExtension(lowerCase, ".html"), lowerCaseHtml);
+        Assert.False(File.Exists(notFound));
     }
 
     [Fact]

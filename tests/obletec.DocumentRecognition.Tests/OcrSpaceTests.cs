@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
 using System.Threading.Tasks;
 using ImageMagick;
 using obletec.DocumentRecognition.Extraction;
@@ -49,6 +53,46 @@ public class OcrSpaceTests
         {
             Environment.SetEnvironmentVariable("OCRSPACE_API_URL", _Server.Url);
         }
+    }
+
+    [Fact]
+    public async Task An_upload_is_shrunk_to_OCR_space_s_limits_and_leaves_no_temp_file()
+    {
+        // The uploads are caught here: the image must fit in 1800 x 2500.
+        using HttpListener server = TestFiles.Listen(out string url);
+        Task<List<byte[]>> uploads = Task.Run(async () =>
+        {
+            List<byte[]> bodies = new List<byte[]>();
+            for (int i = 0; i < 2; i++)
+            {
+                HttpListenerContext context = await server.GetContextAsync();
+                using MemoryStream body = new MemoryStream();
+                await context.Request.InputStream.CopyToAsync(body);
+                bodies.Add(body.ToArray());
+                context.Response.ContentType = "application/json";
+                await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("{\"ParsedResults\":[{\"ParsedText\":\"Seite\"}]}"));
+                context.Response.Close();
+            }
+
+            return bodies;
+        });
+        string[] tempFiles = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp");
+        Environment.SetEnvironmentVariable("OCRSPACE_API_URL", url);
+        try
+        {
+            Assert.EndsWith("Seite", (await OcrSpace.GetTextFromImageAsync(new MagickImage(MagickColors.White, 1000, 3000), false)).ToString());
+            Assert.EndsWith("Seite", (await OcrSpace.GetTextAsync(TestFiles.Pdf(300, 40, new[] { "Seite" }), new List<int> { 1 }, false)).ToString());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("OCRSPACE_API_URL", _Server.Url);
+        }
+
+        byte[] upload = (await uploads)[0];
+        MagickImageInfo image = new MagickImageInfo(upload.AsSpan(upload.AsSpan().IndexOf(new byte[] { 0xFF, 0xD8, 0xFF })).ToArray());
+        Assert.InRange(image.Width, 1u, 1800u);
+        Assert.InRange(image.Height, 1u, 2500u);
+        Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp").Except(tempFiles));
     }
 
     [Fact]

@@ -80,15 +80,19 @@ public class PdfTests
     }
 
     [Fact]
-    public void Xpdf_tools_write_a_page_as_text_and_as_html()
+    public async Task Xpdf_tools_write_a_page_as_text_and_as_html()
     {
         string pdf = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.pdf");
         File.WriteAllBytes(pdf, TestFiles.A4(new[] { "Seite eins" }));
+        string damaged = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.pdf");
+        File.WriteAllBytes(damaged, TestFiles.Damaged());
         XpdfService xpdf = new XpdfService();
 
         Assert.Contains("Seite eins", File.ReadAllText(xpdf.GenerateTableTextFile(pdf, 1)));
         Assert.Contains("Wrong page range", Assert.Throws<InvalidOperationException>(() => xpdf.GenerateTableTextFile(pdf, 2)).Message);
         string html = xpdf.GenerateHtmlFiles(pdf);
         Assert.Contains(Directory.GetFiles(html), f => File.ReadAllText(f).Contains("Seite&#160;eins") || File.ReadAllText(f).Contains("Seite eins"));
+        // The tool's many warnings are read while it runs, so it finishes.
+        Assert.Contains("Seite", File.ReadAllText(await Task.Run(() => xpdf.GenerateTableTextFile(damaged, 1)).WaitAsync(TimeSpan.FromSeconds(60))));
     }
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using obletec.DocumentRecognition.DataObjects.PDFtoImage;
@@ -64,6 +66,30 @@ internal static class TestFiles
     }
 
     internal static byte[] A4(params string[][] pages) => Pdf(595, 842, pages);
+
+    /// <summary>
+    /// A damaged PDF: no cross-reference table, and a page of "Seite" with 5000 unknown operators,
+    /// over which the PDF tools write more than 200 KB of warnings.
+    /// </summary>
+    internal static byte[] Damaged()
+    {
+        string content = "BT /F1 12 Tf 20 20 Td (Seite) Tj ET\n" + string.Concat(Enumerable.Repeat("foo\n", 5000));
+        return Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj << /Type /Catalog /Pages 2 0 R >> endobj\n2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n"
+            + "3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 200 50] /Contents 4 0 R /Resources << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica >> >> >> >> endobj\n"
+            + $"4 0 obj << /Length {content.Length} >> stream\n{content}\nendstream endobj\ntrailer << /Root 1 0 R >>\n%%EOF\n");
+    }
+
+    /// <summary>An HTTP server of the test's own, on a free loopback port.</summary>
+    internal static HttpListener Listen(out string url)
+    {
+        TcpListener portFinder = new TcpListener(IPAddress.Loopback, 0);
+        portFinder.Start();
+        url = $"http://127.0.0.1:{((IPEndPoint)portFinder.LocalEndpoint).Port}/";
+        portFinder.Stop();
+        HttpListener server = new HttpListener { Prefixes = { url } };
+        server.Start();
+        return server;
+    }
 
     /// <summary>A PNG of the lines, made by the project's own PDF-to-image service.</summary>
     internal static async Task<byte[]> Png(double width, double height, int dpi, params string[] lines)

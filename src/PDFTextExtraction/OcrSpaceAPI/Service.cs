@@ -79,11 +79,11 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                     width = 1800
                 };
 
-                // The larger of the two ratios sets the scale. For example, 3000x2000 gives
-                // max(2500/3000, 1800/2000) = 0.9, so the result is 2700x1800.
+                // The smaller of the two ratios sets the scale, so both limits hold. For example,
+                // 3000x2000 gives min(2500/3000, 1800/2000) = 0.83, so the result is 2500x1666.
                 if (image.Height >= maxValuesOCRSpace.height || image.Width >= maxValuesOCRSpace.width)
                 {
-                    float howMuchMustBeResized = Math.Max((float)maxValuesOCRSpace.height / image.Height, (float)maxValuesOCRSpace.width / image.Width);
+                    float howMuchMustBeResized = Math.Min((float)maxValuesOCRSpace.height / image.Height, (float)maxValuesOCRSpace.width / image.Width);
                     image.Resize((uint)(howMuchMustBeResized * image.Width), (uint)(howMuchMustBeResized * image.Height));
                 }
 
@@ -108,7 +108,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                 log.Debug($"OCR.Space Image: Finalsize: {ByteSize.FromBytes(reducedImageByteArray.Length)} bytes");
 
                 // Only the name is used for the upload; the bytes are sent from memory.
-                string filename = Path.GetFileNameWithoutExtension(Path.GetTempFileName()) + ".jpg";
+                string filename = $"{Guid.NewGuid()}.jpg";
                 request.AddFile(name: "file", bytes: reducedImageByteArray, filename: filename, contentType: "image/jpeg");
 
                 request.AddParameter("filetype", "jpg", true);
@@ -183,6 +183,9 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
 
             foreach (int pageNumberToExtract in pageNumbersToExtract)
             {
+                // The clock runs on from where the last page stopped it, so it shows the total.
+                stopwatch.Start();
+
                 // The source PDF is reloaded from fileBytes for every page. Errors while loading
                 // or importing a page occur outside the try below, so they propagate to the caller
                 // instead of becoming null.
@@ -220,7 +223,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                                 request.AddParameter("language", "ger");
                                 request.AddParameter("OCREngine", engineToUse);
 
-                                string filename = Path.GetFileNameWithoutExtension(Path.GetTempFileName()) + ".pdf";
+                                string filename = $"{Guid.NewGuid()}.pdf";
                                 request.AddFile(name: "file", bytes: ms.ToArray(), filename: filename, contentType: "application/pdf");
 
                                 request.AddParameter("filetype", "pdf", true);

@@ -31,7 +31,10 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.SandwichPDF
                 return new StringBuilder();
             }
 
-            return await TextExtraction.GetTextFromPDFAsync(File.ReadAllBytes(convertedFile), pageNumbersToExtract).ConfigureAwait(false);
+            var convertedBytes = File.ReadAllBytes(convertedFile);
+            File.Delete(convertedFile);
+
+            return await TextExtraction.GetTextFromPDFAsync(convertedBytes, pageNumbersToExtract).ConfigureAwait(false);
         }
 
         private static async Task<string> GetPDFAsync(byte[] fileBytes)
@@ -49,7 +52,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.SandwichPDF
 
                 InitHttpClient();
 
-                var multiPartContent = new MultipartFormDataContent();
+                using var multiPartContent = new MultipartFormDataContent();
 
                 multiPartContent.Add(new StringContent("deu"), "lang[]");
                 multiPartContent.Add(new StringContent("980"), "user_screen_width");
@@ -58,7 +61,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.SandwichPDF
                 log.Debug("Sandwichpdf.com Post Http Request...");
 
                 // Post the request
-                HttpResponseMessage response = await _Client.PostAsync(hostName, multiPartContent).ConfigureAwait(false);
+                using HttpResponseMessage response = await _Client.PostAsync(hostName, multiPartContent).ConfigureAwait(false);
 
                 response.EnsureSuccessStatusCode();
 
@@ -115,6 +118,10 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.SandwichPDF
                     log.Debug($"Sandwichpdf.com Result Download URI '{pdfDownlandLink}'");
 
                     await DownloadHelper.DownloadFileAsync(pdfDownlandLink, outputFile).ConfigureAwait(false);
+                }
+                else
+                {
+                    throw new Exception("Cannot get the result link of sandwichpdf.com");
                 }
             }
             catch (Exception ex)
