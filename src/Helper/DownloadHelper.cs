@@ -1,7 +1,6 @@
 using obletec.DocumentRecognition.Consts.InvoiceRecognition;
 using System;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 

@@ -82,13 +82,20 @@ internal static class TestFiles
     /// <summary>An HTTP server of the test's own, on a free loopback port.</summary>
     internal static HttpListener Listen(out string url)
     {
-        TcpListener portFinder = new TcpListener(IPAddress.Loopback, 0);
-        portFinder.Start();
-        url = $"http://127.0.0.1:{((IPEndPoint)portFinder.LocalEndpoint).Port}/";
-        portFinder.Stop();
+        url = $"http://127.0.0.1:{FreePort()}/";
         HttpListener server = new HttpListener { Prefixes = { url } };
         server.Start();
         return server;
+    }
+
+    /// <summary>A loopback port that nothing listens on.</summary>
+    internal static int FreePort()
+    {
+        TcpListener portFinder = new TcpListener(IPAddress.Loopback, 0);
+        portFinder.Start();
+        int port = ((IPEndPoint)portFinder.LocalEndpoint).Port;
+        portFinder.Stop();
+        return port;
     }
 
     /// <summary>A PNG of the lines, made by the project's own PDF-to-image service.</summary>
@@ -111,10 +118,7 @@ public sealed class OcrSpaceServer : IDisposable
 
     public OcrSpaceServer()
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        int port = TestFiles.FreePort();
         Url = $"http://127.0.0.1:{port}";
 
         // The stand-in is built beside the tests: bin/<Configuration>/net10.0 of its own project.
