@@ -10,14 +10,13 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
     /// </summary>
     public static class InvoiceTotalHelper
     {
-        private static IDictionary<string, string> _Map;
-        private static IDictionary<string, string> _Map2;
+        private static IDictionary<string, string> _CurrencySymbolToIsoCode;
+        private static IDictionary<string, string> _IsoCodeToCurrencySymbol;
 
         static InvoiceTotalHelper()
         {
-            // _Map maps sign to ISO code. When several regions share a sign, the first region in
-            // culture order decides.
-            _Map = (from culture in CultureInfo.GetCultures(CultureTypes.AllCultures)
+            // When several regions share a sign, the first region in culture order decides.
+            _CurrencySymbolToIsoCode = (from culture in CultureInfo.GetCultures(CultureTypes.AllCultures)
                     where !culture.IsNeutralCulture
                     select culture == null || string.IsNullOrWhiteSpace(culture.Name)
                                ? null
@@ -29,12 +28,11 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                         select x).ToDictionary(x => x.Key, x => x.First().ISOCurrencySymbol);
 
             // "$" is used by many regions, so it is forced to USD whatever the first region was.
-            _Map.Remove("$");
-            _Map.Add("$", "USD");
+            _CurrencySymbolToIsoCode.Remove("$");
+            _CurrencySymbolToIsoCode.Add("$", "USD");
 
-            // _Map2 maps ISO code to sign and is used here only to test whether an ISO code is
-            // known.
-            _Map2 = (from culture in CultureInfo.GetCultures(CultureTypes.AllCultures)
+            // Used here only to test whether an ISO code is known.
+            _IsoCodeToCurrencySymbol = (from culture in CultureInfo.GetCultures(CultureTypes.AllCultures)
                      where !culture.IsNeutralCulture
                      select culture == null || string.IsNullOrWhiteSpace(culture.Name)
                                 ? null
@@ -56,17 +54,17 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
         public static bool TryGetISOCurrencySymbol(string symbol, out string ISOCurrencySymbol)
         {
             // Lookups trim the input, so " € " from a split " | " string still matches.
-            return _Map.TryGetValue(symbol.Trim(), out ISOCurrencySymbol);
+            return _CurrencySymbolToIsoCode.TryGetValue(symbol.Trim(), out ISOCurrencySymbol);
         }
 
         public static bool CheckCurrencySymbol(string currencySymbol)
         {
-            return _Map.ContainsKey(currencySymbol.Trim());
+            return _CurrencySymbolToIsoCode.ContainsKey(currencySymbol.Trim());
         }
 
         public static bool CheckISOCurrencySymbol(string isoCurrencySymbol)
         {
-            return _Map2.ContainsKey(isoCurrencySymbol.Trim());
+            return _IsoCodeToCurrencySymbol.ContainsKey(isoCurrencySymbol.Trim());
         }
     }
 
