@@ -124,22 +124,18 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
 
                 // Patterns are cloned so the shared static list is never changed by the string
                 // building below.
-                var tmp = _TotalLabelPattern.Select(item =>
-                {
-                    var i = (RegexSeverity) item.Clone();
-                    return i;
-                }).ToList();
+                var labelPatterns = _TotalLabelPattern.Select(item => (RegexSeverity) item.Clone()).ToList();
 
                 if (withLabel)
                 {
-                    foreach (var i in tmp)
+                    foreach (var i in labelPatterns)
                     {
                         i.Pattern = $"(^|\\s){i.Pattern}{_CurrencySymbolFront}{_SimpleCurrencyValuePattern}{_CurrencySymbolBack}";
                     }
                 }
                 else
                 {
-                    foreach (var i in tmp)
+                    foreach (var i in labelPatterns)
                     {
                         i.Pattern = $"{_CurrencySymbolFront}{_SimpleCurrencyValuePattern}{_CurrencySymbolBack}";
                     }
@@ -148,29 +144,29 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
 
                 // Matching is done one line at a time, so a label and its amount must sit on the
                 // same line.
-                string[] linesInArray = builtString.Split(new string[] { Environment.NewLine, "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] lines = builtString.Split(new string[] { Environment.NewLine, "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-                foreach (string s in linesInArray)
+                foreach (string s in lines)
                 {
-                    foreach (var item in tmp)
+                    foreach (var item in labelPatterns)
                     {
                         var m = Regex.Matches(s, item.Pattern);
 
                         foreach (Match match in m)
                         {
-                            var CurrencyValue = match.Groups["CURRENCYVALUE"].Value;
-							var CurrencySymbol = string.Empty;
+                            var currencyValue = match.Groups["CURRENCYVALUE"].Value;
+							var currencySymbol = string.Empty;
                             var separator = string.Empty;
 
                             // The currency group can capture more than once; distinct non-blank
                             // captures are joined with " | ", e.g. "€ | EUR".
-                            string[] curreSymbols = match.Groups["CURRENCYSYMBOL"].Captures.ToList().Select(
+                            string[] currencySymbols = match.Groups["CURRENCYSYMBOL"].Captures.ToList().Select(
                                 c => c.Value).Distinct().ToArray();
-                            foreach (var symbol in curreSymbols)
+                            foreach (var symbol in currencySymbols)
                             {
                                 if (!string.IsNullOrWhiteSpace(symbol))
                                 {
-	                                CurrencySymbol = $"{CurrencySymbol}{separator}{symbol}";
+	                                currencySymbol = $"{currencySymbol}{separator}{symbol}";
                                     
 									if (string.IsNullOrEmpty(separator))
                                     {
@@ -179,7 +175,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                                 }
                             }
 
-                            var res = new CurrencyRecognitionResult(CurrencyValue, item.Pattern, CurrencySymbol, item.Severity);
+                            var res = new CurrencyRecognitionResult(currencyValue, item.Pattern, currencySymbol, item.Severity);
 
                             foreach (var blockWord in _BlockWordList)
                             {
@@ -201,9 +197,9 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                 // becomes "EUR"; an ISO code such as "EUR" is kept as it is.
                 foreach (var item in result.Where(i => !string.IsNullOrWhiteSpace(i.CurrencySymbol)))
                 {
-                    var separetedCurrencySymbolList = item.CurrencySymbol.Split('|'); // => 'â‚¬ | EUR | $ => [â‚¬ , EUR , $]
+                    var separatedCurrencySymbols = item.CurrencySymbol.Split('|'); // => '€ | EUR | $ => [€ , EUR , $]
 
-                    foreach (var symbol in separetedCurrencySymbolList) // [â‚¬ , EUR , $] => â‚¬
+                    foreach (var symbol in separatedCurrencySymbols) // [€ , EUR , $] => €
                     {
                         if (InvoiceTotalHelper.CheckCurrencySymbol(symbol))
                         {
@@ -223,11 +219,11 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                 var rsWithCurrency = result.Where(
                     i => !string.IsNullOrWhiteSpace(i.CurrencySymbol));
 
-                var distinctCurrSynbolCount = 
+                var distinctCurrencySymbolCount = 
                     rsWithCurrency.GroupBy(i => i.CurrencySymbol).Count();
                 // A currency is copied into amounts that lack one only when all amounts that have
                 // one agree. With "EUR" and "USD" both present, the missing ones stay empty.
-                if (distinctCurrSynbolCount == 1)
+                if (distinctCurrencySymbolCount == 1)
                 {
                     var rsWithoutCurrencySymbol = result.Any(i => string.IsNullOrWhiteSpace(i.CurrencySymbol));
                     if (rsWithoutCurrencySymbol)
