@@ -87,7 +87,7 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                     image.Resize((uint)(howMuchMustBeResized * image.Width), (uint)(howMuchMustBeResized * image.Height));
                 }
 
-                var andererNummer = image.Quality;
+                var quality = image.Quality;
 
                 byte[] reducedImageByteArray = image.ToByteArray(MagickFormat.Jpg);
 
@@ -96,11 +96,11 @@ namespace obletec.DocumentRecognition.PDFTextExtraction.OcrSpaceAPI
                 // Lowers JPEG quality in steps of 5 while the file exceeds 1024 KB and quality is
                 // above 60. From 90 it goes 85, 80 and down to 60 at most, whatever the size is
                 // then.
-                while (andererNummer > 60 && ByteSize.FromKiloBytes(1024) < imageSize)// sweetspot for quality/file
+                while (quality > 60 && ByteSize.FromKiloBytes(1024) < imageSize)// sweetspot for quality/file
                 {
-                    andererNummer = andererNummer - 5;
-                    log.Debug($"OCR.Space Image: Image to large for upload ... re-encode with poorer image quality {andererNummer}");
-                    image.Quality = andererNummer;
+                    quality = quality - 5;
+                    log.Debug($"OCR.Space Image: Image to large for upload ... re-encode with poorer image quality {quality}");
+                    image.Quality = quality;
                     reducedImageByteArray = image.ToByteArray();
                     imageSize = ByteSize.FromBytes(reducedImageByteArray.Length);
                 }
