@@ -3,12 +3,9 @@ using obletec.DocumentRecognition.Tesseract;
 using obletec.Pdf.Common;
 using obletec.DocumentRecognition.DataObjects.PDFtoImage;
 using ImageMagick;
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using static obletec.DocumentRecognition.Helper.AsyncHelper;
 
@@ -21,14 +18,8 @@ namespace obletec.DocumentRecognition.Extraction
         internal static async Task<StringBuilder> GetText(byte[] fileBytes, List<int> pageNumbersToExtract, string language = "deu")
         {
             StringBuilder sb = new StringBuilder();
-            Stopwatch timekeeper = new Stopwatch();
-            timekeeper.Start();
 
-            // This one-second token is never passed to any task, so it cancels nothing.
-            using CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(1));
-            var token = cts.Token;
-            // Despite the iText7 name, this task uses Syncfusion.
-            Task<StringBuilder> taskIText7 = Task.Run(() => PDFTextExtraction.Extraction.GetTextviaSyncfusionAsync(fileBytes, pageNumbersToExtract));
+            Task<StringBuilder> taskSyncfusion = Task.Run(() => PDFTextExtraction.Extraction.GetTextviaSyncfusionAsync(fileBytes, pageNumbersToExtract));
             Task<StringBuilder> taskPDFium = Task.Run(() => PDFTextExtraction.Extraction.GetTextviaPDFiumAsync(fileBytes, pageNumbersToExtract));
             Task<StringBuilder> taskOCR = Task.Run(() => Service.GetTextAsync(fileBytes, pageNumbersToExtract, false));
             Task<StringBuilder> taskOCRv1 = Task.Run(() => Service.GetTextAsync(fileBytes, pageNumbersToExtract, true));
@@ -38,7 +29,7 @@ namespace obletec.DocumentRecognition.Extraction
 
             List<Task<StringBuilder>> list = new List<Task<StringBuilder>>()
                 {
-                    taskIText7,
+                    taskSyncfusion,
                     taskPDFium,
                     taskOCR,
                     taskOCRv1,
