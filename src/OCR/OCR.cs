@@ -67,12 +67,12 @@ namespace obletec.DocumentRecognition.OCR
             //Set Image Scale
             if (magickImage.Height < 80)
             {
-                var scaleHight = 80;
+                var scaleHeight = 80;
                 // Width is scaled by the same factor as height to keep the aspect ratio, truncated
                 // toward zero. A 300x40 image becomes 600x80; a 10x30 image becomes 26x80.
-                var scaleWeight = decimal.ToInt32(Math.Truncate((decimal)magickImage.Width * scaleHight / (decimal)magickImage.Height));
+                var scaleWidth = decimal.ToInt32(Math.Truncate((decimal)magickImage.Width * scaleHeight / magickImage.Height));
 
-                var geometry = new MagickGeometry((uint)scaleWeight, (uint)scaleHight);
+                var geometry = new MagickGeometry((uint)scaleWidth, (uint)scaleHeight);
                 magickImage.Resize(geometry);
 
                 magickImage.Sharpen(10, 30);
