@@ -35,7 +35,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
         {
             // A set, so the same result found through several overlapping label patterns is kept
             // once, provided the result type compares by value.
-            HashSet<SWIFTRecognitionResult> lines = new HashSet<SWIFTRecognitionResult>();
+            HashSet<SWIFTRecognitionResult> results = new HashSet<SWIFTRecognitionResult>();
 
             try
             {
@@ -69,10 +69,10 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                         {
                             // The stored pattern is the full expression that matched, not just the
                             // label.
-                            SWIFTRecognitionResult tmpSwift = new SWIFTRecognitionResult(m.Groups["SWIFT"].Value.Trim(), filterExp);
+                            SWIFTRecognitionResult swiftResult = new SWIFTRecognitionResult(m.Groups["SWIFT"].Value.Trim(), filterExp);
 
-                            log.Info($"Match found: {tmpSwift.ToString()}");
-                            lines.Add(tmpSwift);
+                            log.Info($"Match found: {swiftResult}");
+                            results.Add(swiftResult);
                         }
                     }
                 }
@@ -86,7 +86,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
 
             // OrderBy is stable and false sorts before true, so results not marked IsCrappy come
             // first.
-            return lines.OrderBy(i => i.IsCrappy).ToList();
+            return results.OrderBy(i => i.IsCrappy).ToList();
         }
     }
 }
