@@ -174,12 +174,10 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                         {
                             curTable.ExperimentalResult = true;
 
-                            List<TableRowColumn> newColumns = new List<TableRowColumn>(curTable.Columns.Count);
-
                             // There is one empty cell per header column. Each cell is filled by
                             // the header column whose start and end span contains the row cell's
                             // start position.
-                            newColumns = curTable.Columns.Select(c => new TableRowColumn() { Value = string.Empty}).ToList();
+                            List<TableRowColumn> newColumns = curTable.Columns.Select(c => new TableRowColumn() { Value = string.Empty}).ToList();
 
                             foreach (TableRowColumn rowDef in curTableRow.Columns)
                             {
@@ -243,9 +241,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                         {
                             curTable.ExperimentalResult = true;
 
-                            List<TableRowColumn> newColumns = new List<TableRowColumn>(curTable.Columns.Count);
-
-                            newColumns = curTable.Columns.Select(c => new TableRowColumn() { Value = string.Empty }).ToList();
+                            List<TableRowColumn> newColumns = curTable.Columns.Select(c => new TableRowColumn() { Value = string.Empty }).ToList();
 
                             foreach (TableRowColumn rowDef in curTableRow.Columns)
                             {
