@@ -121,7 +121,7 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                             string value = match.Groups["CURRENCYVALUE"].Value;
 
                             string currencySymbol = string.Empty;
-                            string seperator = string.Empty;
+                            string separator = string.Empty;
 
                             // Repeated captures of one symbol count once; blank captures are
                             // skipped, and the rest are joined with " | ", e.g. "EUR | €".
@@ -129,10 +129,10 @@ namespace obletec.DocumentRecognition.InvoiceRecognition
                                 {
                                 if (string.IsNullOrWhiteSpace(captureValue)) continue;
 
-                                currencySymbol += seperator + captureValue;
+                                currencySymbol += separator + captureValue;
 
-                                if (string.IsNullOrEmpty(seperator))
-                                    seperator = " | ";
+                                if (string.IsNullOrEmpty(separator))
+                                    separator = " | ";
                                 }
 
                             CurrencyRecognitionResult result = new CurrencyRecognitionResult(value, regexSeverity.Pattern, currencySymbol, regexSeverity.Severity);
