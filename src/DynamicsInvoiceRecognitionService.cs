@@ -422,8 +422,8 @@ namespace obletec.DocumentRecognition
                 {
                     FileBytes = DynamicsInvoiceRecognitionJobOptions.FileBytes,
                     PagesToConvert = new List<int> { pageNumber },
-                    DpiX = 115, // 115
-                    DpiY = 115  // 115
+                    DpiX = 115,
+                    DpiY = 115
                 });
 
                 var convertResult = await convertionService.StartConvertionAsync();
